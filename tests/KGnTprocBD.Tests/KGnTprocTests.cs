@@ -16,6 +16,13 @@ namespace KGnTprocBD.Tests
         const string Direccion = "net.tcp://localhost:8524/KGnTprocWCF";
         ServiceHost host = AppServerService.Abrir(Direccion, new[] { "NOMINA", "OTRA" });
 
+        // Arguments of the calls; xunit makes a new instance for each test.
+        int recsOut;
+        object parametros = DBNull.Value;
+        object ownerData;
+        object dataOut;
+        string error;
+
         public void Dispose()
         {
             host.Abort();
@@ -32,8 +39,6 @@ namespace KGnTprocBD.Tests
         {
             KGnTproc proc = new KGnTproc();
             proc.Set_Appserver(Direccion, "NOMINA");
-            object dataOut;
-            string error;
             Assert.Equal(0, proc.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
             return proc;
         }
@@ -43,8 +48,6 @@ namespace KGnTprocBD.Tests
         {
             IKGnTproc proc = new KGnTproc();
             proc.Set_Appserver(Direccion, "OTRA");
-            object dataOut;
-            string error;
             Assert.Equal(0, proc.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
             Assert.Equal(new object[] { "ana", "OTRA" }, dataOut);
             Assert.Equal(1, proc.ProgramLogin(new object[] { "ana", "" }, out dataOut, out error));
@@ -56,8 +59,6 @@ namespace KGnTprocBD.Tests
         {
             IKGnTproc proc = new KGnTproc();
             proc.Set_Appserver(Direccion, "NINGUNA");
-            object dataOut;
-            string error;
             Assert.Equal(0, proc.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
             Assert.Equal(0, dataOut);
             Assert.NotEmpty(error);
@@ -67,9 +68,6 @@ namespace KGnTprocBD.Tests
         public void IAppServer_CadaLlamadaLlegaYVuelve()
         {
             IAppServer app = Conectado();
-            int recsOut;
-            object parametros = DBNull.Value;
-            object ownerData = null;
             Assert.Equal("ana@NOMINA:EMPLEADOS|10|0||", app.AS_GetRecords("EMPLEADOS", 10, out recsOut, 0, null, ref parametros, ref ownerData));
             Assert.Equal(10, recsOut);
             Assert.Equal("", parametros);
@@ -91,8 +89,6 @@ namespace KGnTprocBD.Tests
         public void IKGnTproc_CadaLlamadaLlegaYVuelve()
         {
             IKGnTproc proc = Conectado();
-            object dataOut;
-            string error;
             Assert.Equal(2, proc.Generic(new object[] { "a", 1 }, out dataOut));
             Assert.Equal(new object[] { "a", 1 }, dataOut);
             Assert.InRange(proc.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now);
@@ -117,11 +113,6 @@ namespace KGnTprocBD.Tests
         public void CanalPerdido_ReintentaTrasReconectarSoloDondeCorresponde()
         {
             KGnTproc proc = Conectado();
-            int recsOut;
-            object parametros = DBNull.Value;
-            object ownerData = null;
-            object dataOut;
-            string error;
             Reiniciar();
             Assert.Equal("ana@NOMINA:EMPLEADOS|1|0||", proc.AS_GetRecords("EMPLEADOS", 1, out recsOut, 0, null, ref parametros, ref ownerData));
             Reiniciar();
@@ -135,11 +126,6 @@ namespace KGnTprocBD.Tests
         public void CanalPerdido_LoginRepetidoFallido_LanzaSuError()
         {
             KGnTproc proc = Conectado();
-            int recsOut;
-            object parametros = DBNull.Value;
-            object ownerData = null;
-            object dataOut;
-            string error;
             proc.ProgramLogin(new object[] { "ana", "" }, out dataOut, out error);
             Reiniciar();
             Assert.Equal("Usuario o clave no válidos", Assert.Throws<COMException>(() => proc.AS_GetRecords("EMPLEADOS", 1, out recsOut, 0, null, ref parametros, ref ownerData)).Message);
@@ -150,10 +136,8 @@ namespace KGnTprocBD.Tests
         {
             Conectado().Dispose();
             KGnTproc proc = Conectado();
-            object parametros = "";
-            object ownerData = null;
             Reiniciar();
-            Assert.Throws<COMException>(() => proc.AS_Execute("EMPLEADOS", "UPDATE", ref parametros, ref ownerData));
+            Assert.Throws<COMException>(() => proc.BuscarFechaServidor());
             proc.Dispose();
         }
     }
