@@ -14,7 +14,8 @@ namespace KGnTprocBD.Tests
     public class KGnTprocTests : IDisposable
     {
         const string Direccion = "net.tcp://localhost:8524/KGnTprocWCF";
-        ServiceHost host = AppServerService.Abrir(Direccion, new[] { "NOMINA", "OTRA" });
+        static readonly string[] Bds = { "NOMINA", "OTRA" };
+        ServiceHost host = AppServerService.Abrir(Direccion, Bds);
 
         // Arguments of the calls; xunit makes a new instance for each test.
         int recsOut;
@@ -32,7 +33,7 @@ namespace KGnTprocBD.Tests
         void Reiniciar()
         {
             host.Abort();
-            host = AppServerService.Abrir(Direccion, new[] { "NOMINA", "OTRA" });
+            host = AppServerService.Abrir(Direccion, Bds);
         }
 
         KGnTproc Conectado()
