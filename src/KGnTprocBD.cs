@@ -152,7 +152,7 @@ namespace KGnTprocBD
             catch (CommunicationException)
             {
                 // Rebuilds the channel and logs in again before the single retry. InicializaServer
-                // throws a COMException if that login returns 1.
+                // throws a COMException if that login returns 1 or fails to reach the server.
                 InicializaServer();
                 toReturn = com.AS_GetRecords(ProviderName,
                     Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
@@ -619,8 +619,9 @@ namespace KGnTprocBD
         {
             Set_Appserver(g_valueA, g_valueB);
             // The call goes through the interface, so login communication failures return 0 here
-            // instead of throwing. Only a result of 1 aborts the reconnect.
-            if (((IKGnTproc)this).ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // instead of throwing, with the data out set to 0 rather than the server's array. A
+            // result of 1 or such a failure aborts the reconnect.
+            if (((IKGnTproc)this).ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
@@ -639,6 +640,8 @@ namespace KGnTprocBD
             g_valueA = valueA;
             g_valueB = valueB;
             //LLAMO PARA TENER EL CANAL
+            // A reconnect replaces a lost channel, so the old one is aborted rather than left open.
+            if (com != null) ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
 
