@@ -656,13 +656,13 @@ namespace KGnTprocBD
             if (com != null)
             {
                 // A faulted channel can only be aborted, because Close on it throws in WCF.
-                if (((IClientChannel)(com)).State == CommunicationState.Faulted)
+                if (((IClientChannel)com).State == CommunicationState.Faulted)
                 {
-                    ((IClientChannel)(com)).Abort();
+                    ((IClientChannel)com).Abort();
                     // After Abort the channel is unusable, so Close must be skipped.
                     return;
                 }                
-                ((ICommunicationObject)(IClientChannel)(com)).Close();
+                ((IClientChannel)com).Close();
             }
         }
     }
