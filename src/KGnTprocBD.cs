@@ -618,10 +618,10 @@ namespace KGnTprocBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // The call goes through the interface, so login communication failures return 0 here
-            // instead of throwing, with the data out set to 0 rather than the server's array. A
-            // result of 1 or such a failure aborts the reconnect.
-            if (((IKGnTproc)this).ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
+            // ProgramLogin returns 0 on a communication failure instead of throwing, with the data
+            // out set to 0 rather than the server's array. A result of 1 or such a failure aborts
+            // the reconnect.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
