@@ -515,8 +515,7 @@ namespace KGnTprocBD
             try
             {
                 object[] data = (object[])pDataIN;
-                int result = com.GenerarRMT(data);
-                return result;
+                return com.GenerarRMT(data);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -575,9 +574,7 @@ namespace KGnTprocBD
             try
             {
                 object[] data = (object[])pDataIN;
-                // This array is replaced by the out value. The preallocation only satisfies the
-                // definite-assignment rule.
-                object[] pDataOutTemp = new object[1];
+                object[] pDataOutTemp;
                 int result = com.EjecutarSQL(data, out pDataOutTemp, out pStError);
                 pDataOUT = pDataOutTemp;
                 return result;
@@ -590,7 +587,7 @@ namespace KGnTprocBD
             {
                 InicializaServer();
                 object[] data = (object[])pDataIN;
-                object[] pDataOutTemp = new object[1];
+                object[] pDataOutTemp;
                 int result = com.EjecutarSQL(data, out pDataOutTemp, out pStError);
                 pDataOUT = pDataOutTemp;
                 return result;
@@ -599,7 +596,7 @@ namespace KGnTprocBD
             {
                 InicializaServer();
                 object[] data = (object[])pDataIN;
-                object[] pDataOutTemp = new object[1];
+                object[] pDataOutTemp;
                 int result =com.EjecutarSQL(data, out pDataOutTemp, out pStError);
                 pDataOUT = pDataOutTemp;
                 return result;
