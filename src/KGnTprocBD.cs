@@ -120,7 +120,7 @@ namespace KGnTprocBD
             if (Params is System.DBNull) Params = "";
 
             object[] arrParams;
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 arrParams = (object[])Params;
             }
